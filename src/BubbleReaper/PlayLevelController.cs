@@ -75,7 +75,7 @@ namespace BubbleReaper
         private PenaltyBubbles penaltyBubbles;
         private Landing landing;
         private Stars stars;
-        private BubbleDrop bubbleDrop;
+        private Mechanics.BubbleDrop bubbleDrop;
         private Aiming aiming;
 
         private float startAnimationTimedElapsed;
@@ -298,7 +298,7 @@ namespace BubbleReaper
             // The factory must be parented to the new board before any bubble is created, so
             // bubbles rotate with the board.
             bubbleFactory.setParentTransform(boardContainer.transform);
-            bubbleDrop = new BubbleDrop();
+            bubbleDrop = new Mechanics.BubbleDrop();
             landingTouch = new LandingTouch(gameBoard, bubbleFactory, bubbleObjectBoard);
             landing = new Landing(gameBoard, bubbleObjectBoard, levelEditorSettings.bubbleDistance, levelEditorSettings.scale, levelEditorSettings.bubbleScale, bubbleFactory, canvasScale);
 
@@ -471,14 +471,14 @@ namespace BubbleReaper
 
         private float[] getArenaBorders()
         {
-            BoxCollider2D[] borders = arenaBorders.GetComponents<BoxCollider2D>();
-            // Relies on the collider order on arenaBorders being top, left, bottom, right.
+            BoxCollider2D[] borders = this.arenaBorders.GetComponents<BoxCollider2D>();
+            // Relies on the collider order on arenaBorders being bottom, right, top, left.
             // Reordering the components would swap the walls.
             float[] arenaBorders = {
-                (borders[0].offset.y + borders[0].size.y/2) * canvasScale,//top border wall
-                (borders[1].offset.x - borders[1].size.x/2) * canvasScale,//left border wall
-                (borders[2].offset.y - borders[2].size.y/2) * canvasScale,//bottom border wall
-                (borders[3].offset.x + borders[3].size.x/2) * canvasScale,//right border wall
+                (borders[0].offset.y + borders[0].size.y/2) * canvasScale,//bottom border wall
+                (borders[1].offset.x - borders[1].size.x/2) * canvasScale,//right border wall
+                (borders[2].offset.y - borders[2].size.y/2) * canvasScale,//top border wall
+                (borders[3].offset.x + borders[3].size.x/2) * canvasScale,//left border wall
             };
             return arenaBorders;
         }

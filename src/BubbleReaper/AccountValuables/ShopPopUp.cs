@@ -1,5 +1,4 @@
 using BubbleReaper.AndroidStore;
-using Currencies;
 using ModestPopupManager;
 using UnityEngine;
 using UnityEngine.Purchasing;

@@ -8,9 +8,9 @@ namespace BubbleReaper.BubbleBehaviours
     public class BubblePenalty : BubbleModuleAbstract
     {
         /// <summary>
-        /// start comes before afterProcessLanding in a penalty shot.
+        /// A penalty shot goes start, flying, afterProcessLanding.
         /// </summary>
-        public enum penaltyShootingStates { start, afterProcessLanding };
+        public enum penaltyShootingStates { start, flying, afterProcessLanding };
 
         [HideInInspector] public penaltyShootingStates penaltyShootingStatus;
 

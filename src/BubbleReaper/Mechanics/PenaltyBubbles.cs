@@ -128,7 +128,7 @@ namespace BubbleReaper.Mechanics
         private void updatePenaltyBubbleFlying(Bubble bubble, List<Bubble> newList, Transform toBeParentOnLanding)
         {
             // Dropping bubbles are left out of newList and stop being tracked here.
-            if (bubble.GetComponent<BubbleDrop>().enabled) {
+            if (bubble.GetComponent<BubbleBehaviours.BubbleDrop>().enabled) {
                 return;
             }
             BubblePenalty pen =bubble.getModule<BubblePenalty>();
@@ -160,6 +160,7 @@ namespace BubbleReaper.Mechanics
         {
             BubblePenalty penaltyBubble = bubble.getModule<BubblePenalty>();
             penaltyBubble.willBeShootedPenalty = false;     // acknowledge the shooting process
+            penaltyBubble.penaltyShootingStatus = BubblePenalty.penaltyShootingStates.flying;
             var circleCollider2D = bubble.GetComponent<CircleCollider2D>();
             // Removing the physics material keeps the penalty bubble from sticking to the ground.
             circleCollider2D.sharedMaterial = null;         // src of bug: attach to ground (numerical stability on bouncy pmat)
