@@ -44,7 +44,8 @@ namespace BubbleReaper.Host
 
         /// <summary>
         /// Runs one command; false once the game has ended (quit, Application.Quit or a scene
-        /// change). Pointer and key commands take effect during one frame that they run.
+        /// change). Pointer and key commands each run one frame with their input; click calls the
+        /// button at once and runs no frame.
         /// </summary>
         public static bool Execute(string commandLine)
         {

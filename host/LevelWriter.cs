@@ -8,8 +8,10 @@ namespace BubbleReaper.Host
     /// <summary>
     /// Writes the shipped level data once, with the game's own CompactStorage: 17 levels and the
     /// map that the editor's reset request lays out for them. Boards are rows of cells from the
-    /// top, odd rows half a cell to the right: '.' empty, '0'-'9' a colour, 'a'-'j' an iced colour,
-    /// '*' the centre star, 'S' skull, 'T' stone, 'R' random, 'I' random iced, 'E' random effect.
+    /// top; the row through the centre star is not shifted, so the star sits on the board's pivot,
+    /// and every other row from it is half a cell to the right. Cells: '.' empty, '0'-'9' a
+    /// colour, 'a'-'j' an iced colour, '*' the centre star, 'S' skull, 'T' stone, 'R' random,
+    /// 'I' random iced, 'E' random effect.
     /// </summary>
     public static class LevelWriter
     {
@@ -32,18 +34,19 @@ namespace BubbleReaper.Host
 
         static List<LevelPromise> levels()
         {
-            string[] hexagon3Core = { "..3300.", ".30011.", ".3S2c11", "T22*T13", ".2d0112", ".00322.", "..1133." };
+            string[] hexagon3Core = { ".3330..", ".33011.", "3S2c11.", "T22*T13", "2d0112.", ".00322.", ".1133.." };
             return new List<LevelPromise>
             {
-                // The first-level tutorial: two colours, a pointer shows where to shoot.
-                fixedLevel(2, 3, 0, "111", ".000.", "0000.", "00*11", "1111.", ".111."),
+                // The first-level tutorial: a pointer shows where to shoot; every shot pops a ring.
+                fixedLevel(2, 3, 0, "000", ".000.", "0110.", "01*10", "0110.", ".000."),
                 // The second-level tutorial: three colours and a speech bubble.
                 fixedLevel(3, 3, 2, "012", ".020.", "1201.", "01*20", "2012.", ".102."),
-                fixedLevel(3, 2, 4, "20", "..0011.", ".0S011.", ".2201a1", "T22*001", ".2b0112", ".00T22.", "..1122."),
-                fixedLevel(3, 4, 6, "0120", "..RRRR.", ".R0RRI.", ".RR1RIR", "RRI*IRR", ".R1RR0R", ".RIRRR.", "..RRRR."),
+                // Skulls on the outer ring, stones and iced bubbles inside.
+                fixedLevel(3, 2, 4, "20", ".0S11..", ".00T11.", "2a01b1.", "222*111", "2c2T2S.", ".S2200.", ".0ab0.."),
+                fixedLevel(3, 4, 6, "0120", ".RRRR..", ".R0RRI.", "RR1RIR.", "RRI*IRR", "R1RR0R.", ".RIRRR.", ".RRRR.."),
                 // A long arm of colour 2 above the board: turned towards a side wall it blinks
-                // its danger signal and then touches the wall.
-                fixedLevel(4, 5, 10, "01230", Enumerable.Repeat("...2...", 10).Concat(hexagon3Core).Concat(Enumerable.Repeat(".......", 10)).ToArray()),
+                // its danger signal and then touches the wall, unless the colour-3 bubbles holding it are popped.
+                fixedLevel(4, 5, 10, "30123", Enumerable.Repeat("...2...", 10).Concat(hexagon3Core).Concat(Enumerable.Repeat(".......", 10)).ToArray()),
                 generated("hexagon x2", 3, 0, 0, 0, 3, 3),
                 generated("hexagon x2", 3, 0, 10, 0, 2, 4),
                 generated("hexagon x2", 4, 5, 10, 0, 3, 5),
@@ -55,7 +58,7 @@ namespace BubbleReaper.Host
                 generated("hexagon x4", 5, 5, 15, 5, 5, 10),
                 generated("hexagon x4", 6, 5, 20, 10, 6, 10),
                 generated("hexagon x4", 6, 8, 25, 10, 4, 12),
-                new LevelPromise(new LevelGenerator(board(4, "..EEEE.", ".E0011.", ".E2E01E", "E22*33E", ".E3E01E", ".E2211.", "..EEEE."), 4, pool(4, 8, ""))
+                new LevelPromise(new LevelGenerator(board(4, ".EEEE..", ".E0011.", "E2E01E.", "E22*33E", "E3E01E.", ".E2211.", ".EEEE.."), 4, pool(4, 8, ""))
                 {
                     chanceSkull = 10, chanceIce = 20, chanceStone = 10
                 })
@@ -77,7 +80,7 @@ namespace BubbleReaper.Host
 
         static GameBoard<Field> board(int colours, params string[] rows)
         {
-            GameBoard<Field> board = new GameBoard<Field>(rows[0].Length) { colorCount = colours };
+            GameBoard<Field> board = new GameBoard<Field>(rows[0].Length) { colorCount = colours, firstLineOffset = rows.Length / 2 % 2 == 1 };
             for (int y = 0; y < rows.Length; y++)
             {
                 for (int x = 0; x < rows[y].Length; x++)

@@ -36,9 +36,13 @@ namespace BubbleReaper.Host
 
         static GameObject templates;
         static OmniController omni;
+        static LevelEditorSettings settings;
         static PopUpController popUps;
         static PlayLevelController play;
+        static TutorialHelper tutorial;
+        static DangerSignalCoordinator danger;
         static MoreStarsRequiredPopUp moreStars;
+        static ShopPopUp shop;
 
         public static void Build()
         {
@@ -61,13 +65,14 @@ namespace BubbleReaper.Host
             GameObject root = new GameObject("Root");
             root.SetActive(false);
             omni = root.AddComponent<OmniController>();
-            LevelEditorSettings settings = root.AddComponent<LevelEditorSettings>();
+            settings = root.AddComponent<LevelEditorSettings>();
             popUps = root.AddComponent<PopUpController>();
-            ScreenSwitchOverlay overlay = root.AddComponent<ScreenSwitchOverlay>();
-            overlay.switchScreenAnimation = animation(root, "screenSwitch", 0.5f, "continueSwitchScreen", 0.25f, false);
-            QuitGamePopUp quit = root.AddComponent<QuitGamePopUp>();
-            SessionObserver session = root.AddComponent<SessionObserver>();
-            DangerSignalCoordinator danger = root.AddComponent<DangerSignalCoordinator>();
+            omni.popUpController = popUps;
+            omni.screenSwitchOverlay = root.AddComponent<ScreenSwitchOverlay>();
+            omni.screenSwitchOverlay.switchScreenAnimation = animation(root, "screenSwitch", 0.5f, "continueSwitchScreen", 0.25f, false);
+            omni.quitGamePopup = root.AddComponent<QuitGamePopUp>();
+            root.AddComponent<SessionObserver>();
+            danger = root.AddComponent<DangerSignalCoordinator>();
             root.AddComponent<AdsInstance>();
             AudioWrapper audio = root.AddComponent<AudioWrapper>();
             foreach (FieldInfo clip in typeof(AudioWrapper).GetFields().Where(f => f.FieldType == typeof(AudioClip)))
@@ -76,19 +81,34 @@ namespace BubbleReaper.Host
             }
 
             omni.menuPanel = child(root, "MenuPanel");
-            GameObject home = inactive(child(root, "HomeScreen", typeof(HomeScreenController)));
-            omni.homeScreenController = home.GetComponent<HomeScreenController>();
-            GameObject map = inactive(child(root, "LevelMap", typeof(LevelMapController)));
-            LevelMapController mapController = omni.levelMapController = map.GetComponent<LevelMapController>();
-            GameObject playScreen = inactive(child(root, "PlayScreen", typeof(PlayLevelController)));
-            play = omni.playLevelController = playScreen.GetComponent<PlayLevelController>();
-            GameObject tutorialObject = inactive(child(root, "Tutorial", typeof(TutorialHelper)));
-            TutorialHelper tutorial = omni.tutorialHelper = tutorialObject.GetComponent<TutorialHelper>();
-            omni.popUpController = popUps;
-            omni.screenSwitchOverlay = overlay;
-            omni.quitGamePopup = quit;
+            omni.homeScreenController = inactive(child<HomeScreenController>(root, "HomeScreen"));
+            omni.levelMapController = inactive(child<LevelMapController>(root, "LevelMap"));
+            play = omni.playLevelController = inactive(child<PlayLevelController>(root, "PlayScreen"));
+            tutorial = omni.tutorialHelper = inactive(child<TutorialHelper>(root, "Tutorial"));
 
-            // Templates: the bubble, the board and the small parts the play screen creates.
+            settingsAndTemplates();
+            popUpTemplates();
+            levelMap(omni.levelMapController);
+            text(omni.homeScreenController.gameObject, "Title", "Bubble Reaper");
+            button(omni.homeScreenController.gameObject, "Play", omni, "viewLevelMap");
+            playScreen(play.gameObject);
+            tutorialObjects();
+
+            GameObject quitPanel = omni.quitGamePopup.Panel = inactive(child(root, "QuitPanel"));
+            text(quitPanel, "Question", "Quit the game?");
+            button(quitPanel, "QuitConfirm", omni.quitGamePopup, "confirm");
+            button(quitPanel, "QuitCancel", omni.quitGamePopup, "closePopUp");
+
+            root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The scene values of LevelEditorSettings and the templates of the play screen: the
+        /// bubble (all seven modules off), the board with its centre hexagon, the arrow, the laser
+        /// parts, the breadcrumbs and the pop-up layer.
+        /// </summary>
+        static void settingsAndTemplates()
+        {
             GameObject breadcrumb = child(templates, "Breadcrumb", typeof(Image), typeof(BubbleBreadcrumb));
             sprite(breadcrumb, "breadcrumb");
             GameObject bubble = child(templates, "Bubble", typeof(Bubble), typeof(BubbleAnchored), typeof(BubbleBullet),
@@ -124,10 +144,24 @@ namespace BubbleReaper.Host
             bubbleField.iceObject = inactive(image(bubble, "Ice", "ice").gameObject);
             bubble.GetComponent<BubbleFlying>().playLevelController = play;
 
-            GameObject board = child(templates, "BoardContainer", typeof(Rigidbody2D));
+            settings.bubblePrefab = bubble;
+            settings.bubbleSprites = Enumerable.Range(0, 10).Select(i => Sprite.Placeholder("bubble" + i)).ToArray();
+            settings.specialItemSprites = Enum.GetNames(typeof(Field.specialItems)).Select(Sprite.Placeholder).ToArray();
+            settings.gameplayBackgrounds = new[] { Sprite.Placeholder("background1"), Sprite.Placeholder("background2") };
+            settings.worldLocks = new WorldLock[0];
+            settings.rotationTorqueMultipliers = new[]
+            {
+                new RotationTorqueMaxMultiplierLevel { minBubblePercentage = 0, maxBubblePercentage = 50, multiplier = 12 },
+                new RotationTorqueMaxMultiplierLevel { minBubblePercentage = 50, maxBubblePercentage = 100, multiplier = 8 }
+            };
+            // With the board's inertia of 30 the one superspin impulse turns the board past the
+            // 380 degrees the code waits for.
+            settings.superspinTorqueForce = 120;
+
+            GameObject board = play.boardContainerPrefab = child(templates, "BoardContainer", typeof(Rigidbody2D));
             Rigidbody2D boardBody = board.GetComponent<Rigidbody2D>();
             boardBody.gravityScale = 0;
-            boardBody.inertia = 10;
+            boardBody.inertia = 30;
             CentralHexagon hexagon = child<CentralHexagon>(board, "CentralHexagon", typeof(Image));
             sprite(hexagon.gameObject, "centralHexagon");
             hexagon.breakAnimation = animation(hexagon.gameObject, "hexagonBreak", 1, null, 0, false);
@@ -144,47 +178,44 @@ namespace BubbleReaper.Host
             arrow.levelEditorSettings = settings;
             arrow.arrowBody = rect(arrow.gameObject, "ArrowBody", 25, "arrowBody");
             arrow.arrowTip = rect(arrow.gameObject, "ArrowTip", 1, "arrowTip");
-
-            settings.bubblePrefab = bubble;
-            settings.bubbleSprites = Enumerable.Range(0, 10).Select(i => Sprite.Placeholder("bubble" + i)).ToArray();
-            settings.specialItemSprites = Enum.GetNames(typeof(Field.specialItems)).Select(Sprite.Placeholder).ToArray();
-            settings.gameplayBackgrounds = new[] { Sprite.Placeholder("background1"), Sprite.Placeholder("background2") };
-            settings.worldLocks = new WorldLock[0];
-            settings.rotationTorqueMultipliers = new[]
-            {
-                new RotationTorqueMaxMultiplierLevel { minBubblePercentage = 0, maxBubblePercentage = 50, multiplier = 12 },
-                new RotationTorqueMaxMultiplierLevel { minBubblePercentage = 50, maxBubblePercentage = 100, multiplier = 8 }
-            };
-            // Board inertia 10: the single superspin impulse must turn the board past the 380
-            // degrees the code waits for.
-            settings.superspinTorqueForce = 40;
+            play.arrowPrefab = arrow.gameObject;
+            play.laserPartPrefab = rect(templates, "LaserPart", 1, "laser");
+            play.laserDotPrefab = image(templates, "LaserDot", "laserDot").gameObject;
+            play.laserScreenAreaPrefab = image(templates, "LaserArea", "laserArea").gameObject;
+            play.bubbleBreadcrumbContainerPrefab = child(templates, "BreadcrumbContainer");
 
             popUps.layerPrefab = child<Layer>(templates, "Layer");
             popUps.defaultUnderlayPrefab = image(templates, "Underlay", "underlay").gameObject;
+        }
 
-            // Pop-up templates, inactive themselves (Layer activates them after building).
+        /// <summary>
+        /// Every pop-up the scripts open, inactive themselves (Layer activates a clone once it is
+        /// built), with their buttons wired.
+        /// </summary>
+        static void popUpTemplates()
+        {
             PurchaseSuccessfulPopUp purchaseOk = popUp<PurchaseSuccessfulPopUp>("PurchaseSuccessfulPopUp", "Thank you!");
             purchaseOk.playLevelController = play;
             button(purchaseOk.gameObject, "PurchaseOkClose", purchaseOk, "closePopUp");
             PurchaseUnsuccessfulPopUp purchaseFail = popUp<PurchaseUnsuccessfulPopUp>("PurchaseUnsuccessfulPopUp", "The purchase did not go through.");
             button(purchaseFail.gameObject, "PurchaseFailClose", purchaseFail, "closePopUp");
 
-            ShopPopUp shop = popUp<ShopPopUp>("ShopPopUp", "Shop");
+            shop = play.shopPopUp = popUp<ShopPopUp>("ShopPopUp", "Shop");
             shop.purchaseSuccessfulPopUp = purchaseOk;
             shop.purchaseUnsuccessfulPopUp = purchaseFail;
             shop.laserOnlyContainer = child(shop.gameObject, "LaserOnly");
-            buy<BuyLaserButton>(shop.laserOnlyContainer, "BuyLasers", shop, 3, "01_001");
+            buy<BuyLaserButton>(shop.laserOnlyContainer, "BuyLasers", 3, "01_001");
             shop.laserAndSpinContainer = child(shop.gameObject, "LaserAndSpin");
-            buy<BuyLaserButton>(shop.laserAndSpinContainer, "BuyLasers", shop, 3, "01_001");
-            buy<BuySuperspinButton>(shop.laserAndSpinContainer, "BuySuperspins", shop, 3, "01_001");
+            buy<BuyLaserButton>(shop.laserAndSpinContainer, "BuyLasers", 3, "01_001");
+            buy<BuySuperspinButton>(shop.laserAndSpinContainer, "BuySuperspins", 3, "01_001");
             button(shop.gameObject, "ShopClose", shop, "closePopUp");
 
             RateUsPopUp rateUs = popUp<RateUsPopUp>("RateUsPopUp", "Do you like the game?");
-            rateUs.sessionObserver = session;
+            rateUs.sessionObserver = omni.GetComponent<SessionObserver>();
             button(rateUs.gameObject, "RateLater", rateUs, "onLaterClick");
             button(rateUs.gameObject, "RateNow", rateUs, "onRateUsClick");
 
-            WinPopUp win = popUp<WinPopUp>("WinPopUp", null);
+            WinPopUp win = play.winPopUp = popUp<WinPopUp>("WinPopUp", null);
             win.omniController = omni;
             win.rateUsPopUp = rateUs;
             win.TargetStartPosition = child(win.gameObject, "TargetStartPosition");
@@ -208,8 +239,38 @@ namespace BubbleReaper.Host
             moreStars = popUp<MoreStarsRequiredPopUp>("MoreStarsRequiredPopUp", null);
             moreStars.messageText = text(moreStars.gameObject, "Message", "Collect # more stars to unlock the");
             button(moreStars.gameObject, "MoreStarsClose", moreStars, "closePopUp");
-            LaserTutorialPopUp laserTutorial = popUp<LaserTutorialPopUp>("LaserTutorialPopUp", "Aim with the laser and shoot!");
+            play.laserTutorialPopUp = popUp<LaserTutorialPopUp>("LaserTutorialPopUp", "Aim with the laser and shoot!");
 
+            play.losePopUpWithSpin = losePopUp<LosePopUp>("LosePopUpWithSpin");
+            button(play.losePopUpWithSpin.gameObject, "Spin", play, "useBoosterSuperspinAfterDeath");
+            play.losePopUpWithoutSpin = losePopUp<LosePopUp>("LosePopUpWithoutSpin");
+            buy<BuySuperspinButton>(play.losePopUpWithoutSpin.gameObject, "BuySuperspinsAndSpin", 3, "01_001").buyType = BuySuperspinButton.buyTypes.spinAfterwards;
+            play.losePopUpBuy1Spin = losePopUp<LosePopUpBuy1Spin>("LosePopUpBuy1Spin");
+            buy<BuySuperspinButton>(play.losePopUpBuy1Spin.gameObject, "BuySuperspinAndSpin", 1, "04").buyType = BuySuperspinButton.buyTypes.buyOneAndSpinAfterwards;
+            LosePopUpWithTutorial loseWithTutorial = play.losePopUpWithTutorial = losePopUp<LosePopUpWithTutorial>("LosePopUpWithTutorial");
+            loseWithTutorial.tutorialHelper = tutorial;
+            loseWithTutorial.spinTutorialPosition = button(loseWithTutorial.gameObject, "Spin", play, "useBoosterSuperspinAfterDeath").transform;
+            animation(loseWithTutorial.gameObject, "loseTutorial", 0.5f, "showTutorial", 0.4f);
+        }
+
+        /// <summary>
+        /// The map: the item container, the templates of its level button and dot, the wheel (the
+        /// wheel button with the wheel pop-ups) and the home and audio buttons.
+        /// </summary>
+        static void levelMap(LevelMapController map)
+        {
+            map.container = child(map.gameObject, "Items").transform;
+            map.container.localPosition = new Vector3(-2.7f, -5, 0);
+            map.container.localScale = Vector3.one * 0.01f;
+            LevelButton levelButton = map.levelButtonPrefab = button(templates, "LevelButton", null, null, null, typeof(LevelButton)).GetComponent<LevelButton>();
+            levelButton.levelText = text(levelButton.gameObject, "Number", "");
+            levelButton.stars = Enumerable.Range(1, 3).Select(i => image(levelButton.gameObject, "Star" + i, "star").gameObject).ToArray();
+            levelButton.lockedIcon = image(levelButton.gameObject, "Locked", "lock").gameObject;
+            map.levelMapDotPrefab = child<LevelMapDot>(templates, "Dot", typeof(Image));
+            sprite(map.levelMapDotPrefab.gameObject, "dot");
+
+            WheelButton wheelButton = button(map.gameObject, "WheelButton", null, null, null, typeof(WheelButton)).GetComponent<WheelButton>();
+            wheelButton.popUpController = popUps;
             WheelWinPopupSpin wheelWinSpin = popUp<WheelWinPopupSpin>("WheelWinPopupSpin", "You won a superspin!");
             WheelWinPopupLaser wheelWinLaser = popUp<WheelWinPopupLaser>("WheelWinPopupLaser", "You won lasers:");
             wheelWinLaser.counter = text(wheelWinLaser.gameObject, "Counter", "1");
@@ -218,7 +279,8 @@ namespace BubbleReaper.Host
             {
                 button(wheelWin.gameObject, "WheelWinClose", popUps, "closeCurrentPopUpLayer");
             }
-            WheelPopUp wheelPopUp = popUp<WheelPopUp>("WheelPopUp", "Daily wheel");
+            WheelPopUp wheelPopUp = wheelButton.wheelPopUp = popUp<WheelPopUp>("WheelPopUp", "Daily wheel");
+            wheelPopUp.wheelButton = wheelButton;
             wheelPopUp.wheel = child<Wheel>(wheelPopUp.gameObject, "Wheel");
             wheelPopUp.wheel.optionsCount = 8;
             wheelPopUp.wheel.BodyWheel = image(wheelPopUp.wheel.gameObject, "BodyWheel", "wheel").gameObject;
@@ -229,77 +291,42 @@ namespace BubbleReaper.Host
             wheelPopUp.wheelWinPopupNoReward = wheelWinNothing;
             button(wheelPopUp.gameObject, "WheelSpin", wheelPopUp.wheel, "Spin");
             button(wheelPopUp.gameObject, "WheelClose", popUps, "closeCurrentPopUpLayer");
-            WheelNotAvailablePopUp wheelWait = popUp<WheelNotAvailablePopUp>("WheelNotAvailablePopUp", "Hours until the next spin:");
+            WheelNotAvailablePopUp wheelWait = wheelButton.wheelNotAvailablePopUp = popUp<WheelNotAvailablePopUp>("WheelNotAvailablePopUp", "Hours until the next spin:");
+            wheelWait.wheelButton = wheelButton;
             wheelWait.omniController = omni;
             wheelWait.remainingTimeText = text(wheelWait.gameObject, "RemainingTime", "");
             button(wheelWait.gameObject, "WheelWaitClose", popUps, "closeCurrentPopUpLayer");
 
-            LosePopUp loseWithSpin = losePopUp<LosePopUp>("LosePopUpWithSpin");
-            button(loseWithSpin.gameObject, "Spin", play, "useBoosterSuperspinAfterDeath");
-            LosePopUp loseWithoutSpin = losePopUp<LosePopUp>("LosePopUpWithoutSpin");
-            buy<BuySuperspinButton>(loseWithoutSpin.gameObject, "BuySuperspinsAndSpin", shop, 3, "01_001").buyType = BuySuperspinButton.buyTypes.spinAfterwards;
-            LosePopUpBuy1Spin loseBuy1Spin = losePopUp<LosePopUpBuy1Spin>("LosePopUpBuy1Spin");
-            buy<BuySuperspinButton>(loseBuy1Spin.gameObject, "BuySuperspinAndSpin", shop, 1, "04").buyType = BuySuperspinButton.buyTypes.buyOneAndSpinAfterwards;
-            LosePopUpWithTutorial loseWithTutorial = losePopUp<LosePopUpWithTutorial>("LosePopUpWithTutorial");
-            loseWithTutorial.tutorialHelper = tutorial;
-            loseWithTutorial.spinTutorialPosition = button(loseWithTutorial.gameObject, "Spin", play, "useBoosterSuperspinAfterDeath").transform;
-            animation(loseWithTutorial.gameObject, "loseTutorial", 0.5f, "showTutorial", 0.4f);
+            button(map.gameObject, "HomeButton", omni, "viewHomeScreen");
+            omni.audioEnableButtons = new[] { button(map.gameObject, "AudioOn", omni, "audioSwitch", true).gameObject };
+            omni.audioDisableButtons = new[] { button(map.gameObject, "AudioOff", omni, "audioSwitch", false).gameObject };
+        }
 
-            // The level map.
-            mapController.container = child(map, "Items").transform;
-            mapController.container.localPosition = new Vector3(-2.7f, -5, 0);
-            mapController.container.localScale = Vector3.one * 0.01f;
-            LevelButton levelButton = mapController.levelButtonPrefab = button(templates, "LevelButton", null, null, null, typeof(LevelButton)).GetComponent<LevelButton>();
-            levelButton.levelText = text(levelButton.gameObject, "Number", "");
-            levelButton.stars = Enumerable.Range(1, 3).Select(i => image(levelButton.gameObject, "Star" + i, "star").gameObject).ToArray();
-            levelButton.lockedIcon = image(levelButton.gameObject, "Locked", "lock").gameObject;
-            mapController.levelMapDotPrefab = child<LevelMapDot>(templates, "Dot", typeof(Image));
-            sprite(mapController.levelMapDotPrefab.gameObject, "dot");
-            WheelButton wheelButton = button(map, "WheelButton", null, null, null, typeof(WheelButton)).GetComponent<WheelButton>();
-            wheelButton.popUpController = popUps;
-            wheelButton.wheelPopUp = wheelPopUp;
-            wheelButton.wheelNotAvailablePopUp = wheelWait;
-            wheelPopUp.wheelButton = wheelWait.wheelButton = wheelButton;
-            button(map, "HomeButton", omni, "viewHomeScreen");
-            omni.audioEnableButtons = new[] { button(map, "AudioOn", omni, "audioSwitch", true).gameObject };
-            omni.audioDisableButtons = new[] { button(map, "AudioOff", omni, "audioSwitch", false).gameObject };
-
-            text(home, "Title", "Bubble Reaper");
-            button(home, "Play", omni, "viewLevelMap");
-
-            // The play screen: its root and the arena sit at the origin with scale 1.
+        /// <summary>
+        /// The play screen; its root, the instance anchor and the arena sit at the origin with
+        /// scale 1, so their scale is the root's (the canvas scale).
+        /// </summary>
+        static void playScreen(GameObject screen)
+        {
             play.levelEditorSettings = settings;
             play.omniController = omni;
             play.popUpController = popUps;
             play.tutorialHelper = tutorial;
             play.dangerSignalCoordinator = danger;
-            play.boardContainerPrefab = board;
-            play.bubbleBreadcrumbContainerPrefab = child(templates, "BreadcrumbContainer");
-            play.arrowPrefab = arrow.gameObject;
-            play.laserPartPrefab = rect(templates, "LaserPart", 1, "laser");
-            play.laserDotPrefab = image(templates, "LaserDot", "laserDot").gameObject;
-            play.laserScreenAreaPrefab = image(templates, "LaserArea", "laserArea").gameObject;
-            play.winPopUp = win;
-            play.losePopUpWithSpin = loseWithSpin;
-            play.losePopUpWithoutSpin = loseWithoutSpin;
-            play.losePopUpBuy1Spin = loseBuy1Spin;
-            play.losePopUpWithTutorial = loseWithTutorial;
-            play.shopPopUp = shop;
-            play.laserTutorialPopUp = laserTutorial;
-            play.background = image(playScreen, "Background", null).gameObject;
-            play.instanceContainerAnchor = child(playScreen, "InstanceAnchor");
-            play.arenaBorders = arena(playScreen, settings.shootingSpot);
-            play.starCounter = text(playScreen, "StarCounter", "");
-            play.starProgressBarFill = image(playScreen, "StarFill", "starFill");
-            button(playScreen, "MapButton", omni, "viewLevelMap");
-            play.StarsIntro1 = starsIntro(playScreen, "StarsIntro1", 1);
-            play.StarsIntro2 = starsIntro(playScreen, "StarsIntro2", 2);
-            MotivationTextContainer motivation = play.motivationTextContainer = child<MotivationTextContainer>(playScreen, "MotivationText");
+            play.background = image(screen, "Background", null).gameObject;
+            play.instanceContainerAnchor = child(screen, "InstanceAnchor");
+            play.arenaBorders = arena(screen, settings.shootingSpot);
+            play.starCounter = text(screen, "StarCounter", "");
+            play.starProgressBarFill = image(screen, "StarFill", "starFill");
+            button(screen, "MapButton", omni, "viewLevelMap");
+            play.StarsIntro1 = starsIntro(screen, "StarsIntro1", 1);
+            play.StarsIntro2 = starsIntro(screen, "StarsIntro2", 2);
+            MotivationTextContainer motivation = play.motivationTextContainer = child<MotivationTextContainer>(screen, "MotivationText");
             motivation.definitions = new[] { motivationText(motivation, "Nice!", 4), motivationText(motivation, "Great!", 7), motivationText(motivation, "Amazing!", 10) };
             inactive(motivation);
 
-            GameObject boosters = child(playScreen, "Onboarding");
-            InGameOnboarding onboarding = boosters.AddComponent<InGameOnboarding>();
+            InGameOnboarding onboarding = child<InGameOnboarding>(screen, "Onboarding");
+            GameObject boosters = onboarding.gameObject;
             Button laserButton = button(boosters, "LaserButton", null, null, null, typeof(LaserSwitch));
             onboarding.laserButton = laserButton.gameObject;
             play.laserSwitch = laserButton.GetComponent<LaserSwitch>();
@@ -313,22 +340,19 @@ namespace BubbleReaper.Host
             onboarding.shopButtonLocked = locked(boosters, "ShopLocked", MoreStarsRequiredButton.LockType.shop);
             onboarding.shopOpenLaserButton = button(boosters, "LaserShopButton", shop, "openShop").gameObject;
             onboarding.shopOpenSuperspinButton = button(boosters, "SuperspinShopButton", shop, "openShop").gameObject;
+        }
 
-            tutorial.tutorialPointer = inactive(child<TutorialPointer>(tutorialObject, "Pointer", typeof(Image)));
+        static void tutorialObjects()
+        {
+            GameObject container = tutorial.gameObject;
+            tutorial.tutorialPointer = inactive(child<TutorialPointer>(container, "Pointer", typeof(Image)));
             tutorial.tutorialPointer.tutorialHelper = tutorial;
             sprite(tutorial.tutorialPointer.gameObject, "pointer");
             animation(tutorial.tutorialPointer.gameObject, "pointer", 1, "showHighlighter", 0.5f);
-            tutorial.tutorialHighlighter = inactive(child<TutorialHighlighter>(tutorialObject, "Highlighter", typeof(Image)));
+            tutorial.tutorialHighlighter = inactive(child<TutorialHighlighter>(container, "Highlighter", typeof(Image)));
             sprite(tutorial.tutorialHighlighter.gameObject, "highlighter");
-            tutorial.tutorialSpeechBubble = inactive(child<TutorialSpeechBubble>(tutorialObject, "SpeechBubble", typeof(Text)));
+            tutorial.tutorialSpeechBubble = inactive(child<TutorialSpeechBubble>(container, "SpeechBubble", typeof(Text)));
             tutorial.tutorialSpeechBubble.GetComponent<Text>().text = "Bounce the bubble off the wall to reach the other side!";
-
-            quit.Panel = inactive(child(root, "QuitPanel"));
-            text(quit.Panel, "Question", "Quit the game?");
-            button(quit.Panel, "QuitConfirm", quit, "confirm");
-            button(quit.Panel, "QuitCancel", quit, "closePopUp");
-
-            root.SetActive(true);
         }
 
         /// <summary>
@@ -450,7 +474,10 @@ namespace BubbleReaper.Host
             return popUp;
         }
 
-        static T buy<T>(GameObject parent, string name, ShopPopUp shop, int count, string suffix) where T : AbstractBuyButton
+        /// <summary>
+        /// A buy button of the shop template; in a lose pop-up it buys through the template.
+        /// </summary>
+        static T buy<T>(GameObject parent, string name, int count, string suffix) where T : AbstractBuyButton
         {
             Button clickable = button(parent, name, null, null, null, typeof(T));
             T buyButton = clickable.GetComponent<T>();

@@ -66,7 +66,7 @@ namespace BubbleReaper.AccountValuables
             int starTotal = PlayerPreferencesWrapper.getInstance().getStarTotalCount();
             if (starTotal >= laserAndShopUnlockStars)
             {
-                unlockLaser();
+                setFlag(laserUnlockedKey);
             }
             if (starTotal >= superspinUnlockStars)
             {
@@ -80,24 +80,11 @@ namespace BubbleReaper.AccountValuables
         /// </summary>
         public void unlockShopAll()
         {
-            unlockLaser();
+            setFlag(laserUnlockedKey);
             setFlag(superspinUnlockedKey);
             valuesChanged();
         }
 
-        /// <summary>
-        /// The first unlock also gives one laser, the one the laser tutorial asks the player to
-        /// fire.
-        /// </summary>
-        private void unlockLaser()
-        {
-            if (getFlag(laserUnlockedKey))
-            {
-                return;
-            }
-            setFlag(laserUnlockedKey);
-            PlayerPrefs.SetInt(lasersKey, getLasers() + 1);
-        }
 
         public bool isBoosterLaserUnlocked()
         {

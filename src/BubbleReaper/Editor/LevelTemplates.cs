@@ -6,7 +6,8 @@ namespace BubbleReaper.Editor
 	/// Named board shapes for generated levels. A template is its rows from the top, one character
 	/// per cell: '.' empty, 'o' a bubble the generator colours, '*' the centre star. Odd rows sit
 	/// half a bubble to the right (firstLineOffset false), and the star sits at the board's centre
-	/// point (width / 2, rows / 2). "hexagon xN" is N rings of bubbles around the star.
+	/// point (width / 2, rows / 2) on an unshifted row. "hexagon xN" is N rings of bubbles around the
+	/// star.
 	/// </summary>
 	public static class LevelTemplates
 	{
@@ -25,13 +26,15 @@ namespace BubbleReaper.Editor
 			{
 				"hexagon x3", new string[]
 				{
-					"..oooo.",
+					".......",
+					".oooo..",
 					".ooooo.",
-					".oooooo",
+					"oooooo.",
 					"ooo*ooo",
-					".oooooo",
+					"oooooo.",
 					".ooooo.",
-					"..oooo."
+					".oooo..",
+					"......."
 				}
 			},
 			{
