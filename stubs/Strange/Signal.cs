@@ -14,11 +14,6 @@ namespace strange.extensions.signal.impl
             listeners.Add(listener);
         }
 
-        public void RemoveListener(Action<T> listener)
-        {
-            listeners.Remove(listener);
-        }
-
         public void Dispatch(T value)
         {
             foreach (Action<T> listener in listeners.ToArray())
@@ -35,11 +30,6 @@ namespace strange.extensions.signal.impl
         public void AddListener(Action<T, U> listener)
         {
             listeners.Add(listener);
-        }
-
-        public void RemoveListener(Action<T, U> listener)
-        {
-            listeners.Remove(listener);
         }
 
         public void Dispatch(T first, U second)

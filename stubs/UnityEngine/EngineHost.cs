@@ -88,7 +88,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get { return step; } }
         public static float time { get { return (float)(frames * (double)step); } }
         public static float realtimeSinceStartup { get { return time; } }
-        public static int frameCount { get { return frames; } }
 
         internal static void advance() { frames++; }
         internal static void reset() { frames = 0; }
@@ -96,11 +95,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Return = 13,
         Escape = 27,
-        Space = 32,
     }
 
     public static class Input

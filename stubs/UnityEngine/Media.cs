@@ -29,7 +29,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public bool mute;
-        public float volume = 1f;
         public bool playOnAwake = true;
         [NonSerialized] private bool playing;
         [NonSerialized] private float startTime;
@@ -60,12 +59,8 @@ namespace UnityEngine
         [NonSerialized] private bool playing;
         [NonSerialized] private bool paused;
 
-        public bool isPlaying { get { return playing; } }
-        public bool isPaused { get { return paused; } }
-
         public void Play() { playing = true; paused = false; }
         public void Pause() { if (playing) { playing = false; paused = true; } }
-        public void Stop() { playing = false; paused = false; }
     }
 
     public class AnimationEvent
@@ -118,13 +113,6 @@ namespace UnityEngine
 
         public void Rewind()
         {
-            clipTime = 0f;
-            version++;
-        }
-
-        public void Stop()
-        {
-            playing = false;
             clipTime = 0f;
             version++;
         }

@@ -21,7 +21,6 @@ namespace UnityEngine
         public readonly Type[] types;
 
         public RequireComponent(Type requiredComponent) { types = new[] { requiredComponent }; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { types = new[] { requiredComponent, requiredComponent2 }; }
     }
 
     public class Camera : Behaviour
@@ -76,8 +75,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         internal static readonly string[] names = new string[32];
-
-        public int value;
 
         static LayerMask() { reset(); }
 
@@ -151,18 +148,10 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) { int v; return ints.TryGetValue(key, out v) ? v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { float v; return floats.TryGetValue(key, out v) ? v : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { string v; return strings.TryGetValue(key, out v) ? v : defaultValue; }
 
         public static void SetInt(string key, int value) { remove(key); ints[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { remove(key); floats[key] = value; Save(); }
         public static void SetString(string key, string value) { remove(key); strings[key] = value; Save(); }
-
-        public static bool HasKey(string key) { return ints.ContainsKey(key) || floats.ContainsKey(key) || strings.ContainsKey(key); }
-
-        public static void DeleteKey(string key) { remove(key); Save(); }
-
-        public static void DeleteAll() { ints.Clear(); floats.Clear(); strings.Clear(); Save(); }
 
         public static void Save()
         {

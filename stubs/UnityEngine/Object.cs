@@ -60,11 +60,6 @@ namespace UnityEngine
             return (T)EngineCore.Instantiate(original, null, false, false, position, rotation, true);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)EngineCore.Instantiate(original, parent, true, false, position, rotation, true);
-        }
-
         internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
     }
 
@@ -85,23 +80,13 @@ namespace UnityEngine
             set { if (ReferenceEquals(m_GameObject, null)) base.name = value; else m_GameObject.name = value; }
         }
 
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-
-        public bool CompareTag(string tag) { return m_GameObject.CompareTag(tag); }
-
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 
         public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-
-        public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-
-        public void SendMessage(string methodName, object value = null) { m_GameObject.SendMessage(methodName, value); }
 
         internal virtual bool EnabledFlag { get { return true; } }
         internal virtual void EngineAwake() { }
@@ -150,8 +135,6 @@ namespace UnityEngine
         private int m_Layer;
 
         public string tag = "Untagged";
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, new Type[0]) { }
 
@@ -280,17 +263,6 @@ namespace UnityEngine
             {
                 child.m_GameObject.collectInChildren(result, includeInactive);
             }
-        }
-
-        /// <summary>Self first, then up the parents.</summary>
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; !ReferenceEquals(t, null); t = t.m_Parent)
-            {
-                T found = t.m_GameObject.GetComponent<T>();
-                if (found != null) return found;
-            }
-            return default(T);
         }
 
         /// <summary>Calls the method on every MonoBehaviour of the object; an error line when none has it.</summary>

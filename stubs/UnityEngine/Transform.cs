@@ -33,8 +33,6 @@ namespace UnityEngine
         /// <summary>Each angle in [0, 360).</summary>
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
-
         /// <summary>The product of the local scales up the chain.</summary>
         public Vector3 lossyScale
         {
@@ -47,10 +45,6 @@ namespace UnityEngine
         }
 
         public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         /// <summary>Local point to world point through the whole parent chain.</summary>
         public Vector3 TransformPoint(Vector3 point)
@@ -68,13 +62,9 @@ namespace UnityEngine
             return new Vector3(divide(unrotated.x, m_LocalScale.x), divide(unrotated.y, m_LocalScale.y), divide(unrotated.z, m_LocalScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-
         private static float divide(float a, float b) { return b == 0f ? 0f : a / b; }
 
-        public Transform parent { get { return m_Parent; } set { SetParent(value); } }
+        public Transform parent { get { return m_Parent; } }
 
         public int childCount { get { return m_Children.Count; } }
 

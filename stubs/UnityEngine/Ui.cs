@@ -27,10 +27,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { m_Calls.Add(call); }
 
-        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-
-        public void RemoveAllListeners() { m_Calls.Clear(); }
-
         /// <summary>
         /// Host-facing: a call kept in the serialised list, invoked by reflection (a public method with zero or one
         /// argument) before the runtime listeners. This is how scene buttons are wired.
@@ -39,8 +35,6 @@ namespace UnityEngine.Events
         {
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
         }
-
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
 
         public void Invoke()
         {
@@ -107,17 +101,10 @@ namespace UnityEngine.UI
         public string text { get { return m_Text; } set { m_Text = value; } }
     }
 
-    public class Selectable : Behaviour
-    {
-        [SerializeField] private bool m_Interactable = true;
-
-        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-    }
-
-    public class Button : Selectable
+    public class Button : Behaviour
     {
         [SerializeField] private UnityEvent m_OnClick = new UnityEvent();
 
-        public UnityEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+        public UnityEvent onClick { get { return m_OnClick; } }
     }
 }
