@@ -44,8 +44,8 @@ namespace BubbleReaper.Host
                 // Skulls on the outer ring, stones and iced bubbles inside.
                 fixedLevel(3, 2, 4, "20", ".0S11..", ".00T11.", "2a01b1.", "222*111", "2c2T2S.", ".S2200.", ".0ab0.."),
                 fixedLevel(3, 4, 6, "0120", ".RRRR..", ".R0RRI.", "RR1RIR.", "RRI*IRR", "R1RR0R.", ".RIRRR.", ".RRRR.."),
-                // A long arm of colour 2 above the board: turned towards a side wall it blinks
-                // its danger signal and then touches the wall, unless the colour-3 bubbles holding it are popped.
+                // A long arm of colour 2 above the board reaches into the danger zone, so its danger
+                // signal blinks; popping the colour-3 bubbles holding it drops the arm.
                 fixedLevel(4, 5, 10, "30123", Enumerable.Repeat("...2...", 10).Concat(hexagon3Core).Concat(Enumerable.Repeat(".......", 10)).ToArray()),
                 generated("hexagon x2", 3, 0, 0, 0, 3, 3),
                 generated("hexagon x2", 3, 0, 10, 0, 2, 4),
