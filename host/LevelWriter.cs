@@ -96,7 +96,10 @@ namespace BubbleReaper.Host
             return new BubblePool<Field>(shots.Select(field).ToList()) { maxStack = maxStack, penalty = penalty };
         }
 
-        static Field field(char cell)
+        /// <summary>
+        /// One cell of a board row, as the summary above lists them.
+        /// </summary>
+        public static Field field(char cell)
         {
             if (char.IsDigit(cell))
             {

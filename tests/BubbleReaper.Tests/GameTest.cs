@@ -47,9 +47,8 @@ namespace BubbleReaper.Tests
         }
 
         /// <summary>
-        /// A board from its rows from the top, odd rows half a cell to the right: '.' empty, a
-        /// digit a colour, 'i' an iced colour 0, and the specials '*' centre star, 'S' skull,
-        /// 'T' stone, 'R' random, 'I' random iced, 'E' random effect.
+        /// A board from its rows from the top, odd rows half a cell to the right, with the cells of
+        /// the level writer (LevelWriter.field).
         /// </summary>
         protected static GameBoard<Field> boardOf(params string[] rows)
         {
@@ -58,17 +57,10 @@ namespace BubbleReaper.Tests
             {
                 for (int x = 0; x < rows[y].Length; x++)
                 {
-                    board.setField(new Point(x, y), cell(rows[y][x]));
+                    board.setField(new Point(x, y), LevelWriter.field(rows[y][x]));
                 }
             }
             return board;
-        }
-
-        protected static Field cell(char c)
-        {
-            int special = "*STRIE".IndexOf(c);
-            return char.IsDigit(c) ? new Field(c - '0') : c == 'i' ? new Field(Field.types.bubble, 0, Field.bubbleModifiers.ice)
-                : special >= 0 ? new Field((Field.specialItems)special) : new Field();
         }
 
         /// <summary>
@@ -78,7 +70,7 @@ namespace BubbleReaper.Tests
         /// </summary>
         protected void ownLevel(string shots, int penalty, params string[] rows)
         {
-            BubblePool<Field> pool = new BubblePool<Field>(shots.Select(cell).ToList()) { maxStack = shots.Length, penalty = penalty };
+            BubblePool<Field> pool = new BubblePool<Field>(shots.Select(LevelWriter.field).ToList()) { maxStack = shots.Length, penalty = penalty };
             new CompactStorage(levelsPath).saveLevels(new List<LevelPromise> { new LevelPromise(new Level(boardOf(rows), pool)) });
             LevelEditorSettings.saveFilePath = levelsPath;
         }

@@ -121,7 +121,7 @@ namespace BubbleReaper.Tests
         [Fact]
         public void landingWithoutAMatchBreaksTheIceBesideIt() // J10
         {
-            startOwnLevel("1", 0, ".......", ".......", ".......", "..i*...", "..1....", ".......", ".......");
+            startOwnLevel("1", 0, ".......", ".......", ".......", "..a*...", "..1....", ".......", ".......");
             Bubble iced = board().Single(b => field(b).isModified());
             Assert.True(child(iced.gameObject, "Ice").activeSelf);
             shootAt(b => b == iced);

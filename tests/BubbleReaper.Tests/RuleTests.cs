@@ -102,7 +102,7 @@ namespace BubbleReaper.Tests
         [Fact]
         public void aMatchPopsItsColourOnlyAndStripsTheIceBesideIt()
         {
-            startOwnLevel("0", 0, ".......", ".......", "..TT...", ".i0*...", "..01...", ".......", ".......");
+            startOwnLevel("0", 0, ".......", ".......", "..TT...", ".a0*...", "..01...", ".......", ".......");
             shootAt(matchable);
 
             Assert.Equal(new[] { 0, 1, 1000, 1002, 1002 }, board().Select(b => field(b).toInteger()).OrderBy(i => i));
