@@ -199,14 +199,6 @@ namespace BubbleReaper.AccountValuables
             return (int)System.Math.Ceiling(remaining.TotalHours);
         }
 
-        /// <summary>
-        /// What the map's wheel button asks before it opens the wheel rather than the wait notice.
-        /// </summary>
-        public bool canUseWheel()
-        {
-            return getHoursToNextWheelUse() == 0;
-        }
-
         private bool getFlag(string key)
         {
             return PlayerPrefs.GetInt(key, 0) == 1;
