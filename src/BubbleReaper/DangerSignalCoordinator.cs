@@ -165,9 +165,7 @@ namespace BubbleReaper
         unregisterCrashBubble(CrashedBubble crashedBubble)
         {
             crashBubbles.Remove(crashedBubble);
-            // Crashing stays true while any danger signal remains, even if this was the last
-            // crash.
-            somethingCrashing = endangeredBubbleSignals.Count > 0;
+            somethingCrashing = crashBubbles.Count > 0;
         }
 
         public void pause() { paused = true; }

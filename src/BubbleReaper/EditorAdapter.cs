@@ -163,8 +163,7 @@ namespace BubbleReaper
         public void
         clearLevelMapResetPartialRequest()
         {
-            // Clears to 0 rather than notRequested, so the getter returns 0 after clearing.
-            levelMapResetPartialRequested = 0;
+            levelMapResetPartialRequested = notRequested;
         }
 
 

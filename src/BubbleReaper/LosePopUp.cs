@@ -19,18 +19,17 @@ namespace BubbleReaper
         private int levelIndex;
 
         /// <summary>
-        /// With no levelText assigned the method returns before storing levelIndex, so restartLevel
-        /// then replays the previously stored index.
+        /// The level index is stored even with no levelText assigned, so restartLevel replays it.
         /// </summary>
         public void preparePopUp(int levelIndex)
         {
+            this.levelIndex = levelIndex;
             if (levelText == null)
             {
                 return;
             }
             // Shown one-based: index 0 displays as "Level #1".
             levelText.text = levelTextPrefix + (levelIndex + 1);
-            this.levelIndex = levelIndex;
         }
 
         public override void popUpInit(Layer layer)

@@ -272,8 +272,8 @@ namespace BubbleReaper
         }
 
         /// <summary>
-        /// Appends buttons for levels not yet on the map, starting one unit above the highest
-        /// existing button; with no buttons it starts at y = 1.
+        /// Appends buttons for levels not yet on the map, starting three spaces of 42 above the
+        /// highest existing button, past its two dots; with no buttons it starts at y = 1.
         /// </summary>
         private void resetFillLevelMap()
         {
@@ -292,7 +292,7 @@ namespace BubbleReaper
             
             // If the map already holds as many buttons as there are levels or more, the count is
             // zero or negative and nothing is added.
-            addButtonsToMap(levels.Count- actualLevelItemCount, actualLevelItemCount,  startingY + 1.0f);
+            addButtonsToMap(levels.Count- actualLevelItemCount, actualLevelItemCount,  startingY + (actualLevelItemCount > 0 ? 3 * 42.0f : 1.0f));
         }
 
         /// <summary>

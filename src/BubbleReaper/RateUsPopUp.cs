@@ -57,7 +57,7 @@ namespace BubbleReaper
             WinPopUp.CanShowRateUse = false;
 
             // check counter
-            if (popupShowCount > maxPopUpShowRepetitionPerSession)
+            if (popupShowCount >= maxPopUpShowRepetitionPerSession)
             {
                 return false;
             }

@@ -22,6 +22,10 @@ namespace ModestPopupManager {
 			popup.gameObject.SetActive(true);
 		}
 
+		public int getPopUpCount() {
+			return popUps.Count;
+		}
+
 		public void closePopUp(ModestPopUpInterface popUpInstance) {
 			closePopUpInner(popUpInstance);
 			popUps.Remove(popUpInstance);

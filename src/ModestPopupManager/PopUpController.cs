@@ -115,9 +115,7 @@ namespace ModestPopupManager {
 				popUp.destroyPopUp();
 				return;
 			}
-			// The child count includes the underlay if there is one, so with an underlay the last
-			// popup also closes only itself and the layer stays.
-			if(layer.transform.childCount > 1) {
+			if(layer.getPopUpCount() > 1) {
 				layer.closePopUp(popUp);
 				return;
 			}

@@ -187,10 +187,28 @@ namespace BubbleReaper.Tests
             Assert.Contains(find("AudioSources").GetComponents<AudioSource>(), s => s.clip.name == "dangerZone" && s.loop && s.isPlaying);
             Assert.False(shows("Crash"));
 
+            // The tip touches the wall; after the restart clears its crash, the danger loop sounds again.
+            find("ArenaBorders").GetComponent<ArenaBorder>().collidingBubble = find("BubbleInstance_0").GetComponent<Bubble>();
+            run("frames 100");
+            Assert.True(shows("Crash"));
+            run("click Restart", "frames 600");
+            Assert.Contains(find("AudioSources").GetComponents<AudioSource>(), s => s.clip.name == "dangerZone" && s.loop && s.isPlaying);
+
             startOwnLevel("0", 0, new string('2', 20) + "*" + new string('.', 20));
             Assert.True(child(find("BubbleInstance_0"), "Crash").activeSelf);
             Assert.True(logged("analytics: Level / Death / level 0"));
             Assert.True(shows("LosePopUpBuy1Spin"));
+
+            // With the arena centre one unit right of the origin, the left wall is 5.5 from it: the
+            // tip of an arm four units long is past the danger border but not yet in danger.
+            startLevel(0, () =>
+            {
+                ownLevel("0", 0, new string('0', 10) + "*" + new string('.', 10));
+                LevelEditorSettings.Instance.centerCoords = new Vector2(2.5f, 0);
+                LevelEditorSettings.Instance.startAnimationEnabled = false;
+            });
+            Assert.Equal(-3, find("BubbleInstance_0").transform.position.x, 3);
+            Assert.False(child(find("BubbleInstance_0"), "DangerSignal").activeSelf);
         }
 
         [Fact]

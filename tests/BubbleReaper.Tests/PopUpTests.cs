@@ -43,6 +43,14 @@ namespace BubbleReaper.Tests
             run("click LoseMap", "frames 30", "click 1", "frames 600");
             loseToSkull();
             Assert.True(shows("LosePopUpWithoutSpin"));
+
+            // Without a level text the pop-up still restarts the level that was lost.
+            start(() => stars(2));
+            template<LosePopUp>("LosePopUpWithoutSpin").levelText = null;
+            run("click 3", "frames 600");
+            loseToSkull();
+            run("click Restart", "frames 30");
+            Assert.Equal(2, log.Count(line => line == "analytics: Level / Start / level 2"));
         }
 
         [Fact]
@@ -139,6 +147,15 @@ namespace BubbleReaper.Tests
             }
             Assert.Equal(lasers + 8, PlayerPrefs.GetInt("account_lasers"));
             Assert.Equal(2, Game.active().Count(o => o.name == "WheelWinPopupNoReward(Clone)"));
+
+            // With eleven sectors of 32 degrees the wheel still stops in the middle of the one it reports.
+            int reported = -1;
+            opened.wheel._SIGNAL_COMPLETED.AddListener(index => reported = index);
+            opened.wheel.setOptionsCount(11);
+            opened.wheel.Spin();
+            run("frames 600");
+            float offset = ((opened.wheel.BodyWheel.transform.eulerAngles.z + reported * 32 + 16) % 360 + 540) % 360 - 180;
+            Assert.InRange(offset, -1, 1);
         }
 
         [Fact]

@@ -165,18 +165,20 @@ namespace BubbleReaper.Tests
             run("frames 1");
             Assert.Equal(new[] { "Underlay", "LaserTutorialPopUp(Clone)" }, first.getLayer().transform.Cast<Transform>().Select(t => t.name));
             popUps.closePopUp(first);
-            run("frames 1");
-            Assert.Equal(new[] { "Underlay" }, first.getLayer().transform.Cast<Transform>().Select(t => t.name));
-            Assert.Equal(1, popUps.getOpenedLayerCount());
+            Assert.Equal(0, popUps.getOpenedLayerCount());
 
+            ModestPopUpInterface lowest = popUps.openPopUp(tutorial);
             popUps.openPopUp(tutorial);
             popUps.openPopUp(tutorial);
             popUps.closeCurrentPopUpLayer();
             Assert.Equal(2, popUps.getOpenedLayerCount());
-            popUps.closePopUpLayer(first.getLayer());
+            popUps.closePopUpLayer(lowest.getLayer());
             Assert.Equal(0, popUps.getOpenedLayerCount());
 
+            // Two pop-ups of one layer closed in the same frame close the layer too.
             ModestPopUpInterface alone = popUps.openPopUpIntoExistingLayer(tutorial);
+            ModestPopUpInterface beside = popUps.openPopUpIntoExistingLayer(tutorial);
+            popUps.closePopUp(beside);
             popUps.closePopUp(alone);
             run("frames 1");
             Assert.Equal(0, popUps.getOpenedLayerCount());
@@ -273,7 +275,7 @@ namespace BubbleReaper.Tests
             run("frames 1");
             items = OmniController.Instance.levelMapItems;
             Assert.Equal(3 * levels, items.Count);
-            Assert.Equal(new[] { 2f, 270f, 227f, 269f }, new[] { items[6].levelIndex, items[6].position.x, items[6].position.y, items[7].position.y });
+            Assert.Equal(new[] { 2f, 270f, 352f, 394f }, new[] { items[6].levelIndex, items[6].position.x, items[6].position.y, items[7].position.y });
 
             EditorAdapter.requestLevelMapReset();
             run("frames 30");

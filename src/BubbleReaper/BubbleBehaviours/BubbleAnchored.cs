@@ -101,7 +101,7 @@ namespace BubbleReaper.BubbleBehaviours
             // A side counts only when the bubble is past that danger border and its far edge
             // reaches the matching arena border.
             if (transform.position.y < dangerZoneBorders[0]
-                && dist >= Mathf.Abs(arenaBorderValues[0] + arenaCenter.y)) return true;
+                && dist >= Mathf.Abs(arenaBorderValues[0] - arenaCenter.y)) return true;
 
             if (transform.position.x > dangerZoneBorders[1]
                 && dist >= Mathf.Abs(arenaBorderValues[1] - arenaCenter.x)) return true;
@@ -110,7 +110,7 @@ namespace BubbleReaper.BubbleBehaviours
                 && dist >= Mathf.Abs(arenaBorderValues[2] - arenaCenter.y)) return true;
 
             if (transform.position.x < dangerZoneBorders[3]
-                && dist >= Mathf.Abs(arenaBorderValues[3] + arenaCenter.x)) return true;
+                && dist >= Mathf.Abs(arenaBorderValues[3] - arenaCenter.x)) return true;
 
             return false;
         }

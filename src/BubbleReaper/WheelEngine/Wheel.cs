@@ -51,7 +51,7 @@ namespace BubbleReaper.WheelEngine
 
 			// Sector offset plus full turns plus half a sector, landing mid-sector. With 12
 			// options, 6 turns and index 3: 90 + 2160 + 15 = 2265 degrees.
-			float randomAngle = m_SelectedIdByIndex * m_AngleOfPart + optionsCount * m_timesRotation * m_AngleOfPart + m_AngleOfPart * 0.5f;
+			float randomAngle = m_SelectedIdByIndex * m_AngleOfPart + 360 * m_timesRotation + m_AngleOfPart * 0.5f;
 			// Duration scales with angle: 2265 × 0.0025 ≈ 5.7 seconds.
 			float timeOfRotation = randomAngle * rotationTimeCoeficient;
 
