@@ -12,8 +12,7 @@ namespace BubbleReaper.Tests
 {
     /// <summary>
     /// A level from its start to its end: aiming, shots, landing, matches, drops, ice, skull,
-    /// stars, penalty volleys, danger, boosters, tutorials and generated levels (J4-J15, J17,
-    /// J19, J20, J28, J32).
+    /// stars, penalty volleys, danger, boosters, tutorials and generated levels.
     /// </summary>
     public class PlayTests : GameTest
     {
@@ -33,7 +32,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void levelStartsWithItsBoardQueueAndStoredStars() // J4
+        public void levelStartsWithItsBoardQueueAndStoredStars()
         {
             start(() => PlayerPreferencesWrapper.getInstance().setLevelStarCount(0, 2));
             run("click 2", "frames 200");
@@ -52,7 +51,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void dragShowsTheArrowToTheFingerAndBelowTheLineHidesIt() // J5
+        public void dragShowsTheArrowToTheFingerAndBelowTheLineHidesIt()
         {
             startLevel(0);
             run("touch 300 900", "move 300 900");
@@ -64,7 +63,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void shotFliesLeavingBreadcrumbsAndAfterFiveBouncesComesBack() // J6
+        public void shotFliesLeavingBreadcrumbsAndAfterFiveBouncesComesBack()
         {
             startOwnLevel("10", 0, twoPairs);
             shootAt(new Vector2(4.4f, -3.8f), 40);
@@ -80,7 +79,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void shotLandsSnappedBesideTheBubbleItHitAndTurnsTheBoard() // J7
+        public void shotLandsSnappedBesideTheBubbleItHitAndTurnsTheBoard()
         {
             startOwnLevel("11", 0, ".......", ".......", ".......", "..0*1..", ".......", ".......", ".......");
             Rigidbody2D boardBody = find("BoardContainer").GetComponent<Rigidbody2D>();
@@ -95,7 +94,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void threeOfAColourPopAndTheQueueGainsABubble() // J8
+        public void threeOfAColourPopAndTheQueueGainsABubble()
         {
             startOwnLevel("11", 0, twoPairs);
             shootAt(matchable);
@@ -107,7 +106,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void groupsCutOffFromTheCentreDropAndBigPopsMotivate() // J9
+        public void groupsCutOffFromTheCentreDropAndBigPopsMotivate()
         {
             startOwnLevel("0", 0, ".......", ".......", ".......", "110*...", ".00....", ".......", ".......");
             shootAt(matchable, 60);
@@ -119,7 +118,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void landingWithoutAMatchBreaksTheIceBesideIt() // J10
+        public void landingWithoutAMatchBreaksTheIceBesideIt()
         {
             startOwnLevel("1", 0, ".......", ".......", ".......", "..a*...", "..1....", ".......", ".......");
             Bubble iced = board().Single(b => field(b).isModified());
@@ -132,7 +131,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void landingOnTheSkullLosesAndOffersToBuyASpin() // J11, J16
+        public void landingOnTheSkullLosesAndOffersToBuyASpin()
         {
             startOwnLevel("0", 0, ".......", ".......", ".......", "..S*...", "..0....", ".......", ".......");
             shootAt(b => field(b).isSpecial(Field.specialItems.skull), 300);
@@ -144,7 +143,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void reachingTheCentreStarWinsAndStoresTheStars() // J12
+        public void reachingTheCentreStarWinsAndStoresTheStars()
         {
             winOwnLevel();
 
@@ -156,7 +155,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void clearingHalfTheBoardEarnsTheSecondStar() // J13
+        public void clearingHalfTheBoardEarnsTheSecondStar()
         {
             startOwnLevel("1", 0, twoPairs);
             Assert.False(shows("ImprisonedStar2"));
@@ -170,7 +169,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void anEmptyQueueBringsAPenaltyVolley() // J14
+        public void anEmptyQueueBringsAPenaltyVolley()
         {
             startOwnLevel("1", 3, ".......", ".......", "..010..", ".00*00.", "..000..", ".......", ".......");
             shootAt(colour(0));
@@ -180,7 +179,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void bubblesNearAWallSignalDangerAndTouchingItLoses() // J15
+        public void bubblesNearAWallSignalDangerAndTouchingItLoses()
         {
             startOwnLevel("0", 0, Enumerable.Repeat("...2...", 13).Append(".00*00.").Concat(Enumerable.Repeat(".......", 13)).ToArray());
             Assert.True(child(find("BubbleInstance_0"), "DangerSignal").activeSelf);
@@ -212,7 +211,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void withNoColourLeftTheSkullsAndStonesDrop() // J17
+        public void withNoColourLeftTheSkullsAndStonesDrop()
         {
             startOwnLevel("0", 0, ".......", ".......", "....S..", "..0*T..", "..0....", ".......", ".......");
             shootAt(matchable);
@@ -222,7 +221,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void laserReplacesTheArrowAndItsFirstUseShowsTheTutorial() // J19, J28
+        public void laserReplacesTheArrowAndItsFirstUseShowsTheTutorial()
         {
             start(() =>
             {
@@ -248,7 +247,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void superspinTurnsTheBoardMoreThanOnceAround() // J20 a
+        public void superspinTurnsTheBoardMoreThanOnceAround()
         {
             startLevel(0, () =>
             {
@@ -272,7 +271,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void spinAfterDeathClosesTheLosePopUpAndPlaysOn() // J16, J20 b
+        public void spinAfterDeathClosesTheLosePopUpAndPlaysOn()
         {
             startOwnLevel("0", 0, ".......", ".......", ".......", "..S*...", "..0....", ".......", ".......");
             Account.getInstance().addSuperspins(1);
@@ -287,7 +286,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void tutorialsPointAtTheFirstShotAndTheStarAndTalkOnTheSecondLevel() // J28
+        public void tutorialsPointAtTheFirstShotAndTheStarAndTalkOnTheSecondLevel()
         {
             startOwnLevel("1", 0, twoPairs);
             Assert.True(shows("Pointer"));
@@ -304,7 +303,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void generatedLevelsColourTheirTemplateAnewOnEveryStart() // J32
+        public void generatedLevelsColourTheirTemplateAnewOnEveryStart()
         {
             start(() => stars(5));
             LevelGenerator generator = new CompactStorage(LevelEditorSettings.saveFilePath).loadLevels()[5].levelGenerator;

@@ -12,7 +12,7 @@ namespace BubbleReaper.Tests
 {
     /// <summary>
     /// The pop-ups after a level and the account's: lose and win, shop and purchases, the wheel,
-    /// rate us, more stars and the booster locks (J16, J18, J21-J25).
+    /// rate us, more stars and the booster locks.
     /// </summary>
     public class PopUpTests : GameTest
     {
@@ -24,7 +24,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void losePopUpOffersWhatTheAccountAllowsAndRestarts() // J16
+        public void losePopUpOffersWhatTheAccountAllowsAndRestarts()
         {
             startOwnLevel("0", 0, skullLevel);
             Account.getInstance().unlockShopAll();
@@ -54,7 +54,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void winPopUpShowsTheResultAndNextFliesTheStarsToTheMap() // J18
+        public void winPopUpShowsTheResultAndNextFliesTheStarsToTheMap()
         {
             winOwnLevel();
             Assert.Equal(new[] { false, false, true }, new[] { shows("Stars1"), shows("Stars2"), shows("Stars3") });
@@ -72,7 +72,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void shopShowsItsOffersAndARefusedPurchaseSaysSo() // J21, error path: a refused purchase
+        public void shopShowsItsOffersAndARefusedPurchaseSaysSo() // error path: a refused purchase
         {
             startLevel(0, () => Account.getInstance().unlockShopAll());
             run("click ShopButton");
@@ -93,7 +93,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void completedPurchaseAddsTheLasersAndSaysThanks() // J21
+        public void completedPurchaseAddsTheLasersAndSaysThanks()
         {
             UnityPurchasing.TestOnlyCompletePurchases(true, new Dictionary<string, string> { { "001_booster_laser_01_001", "0.99 EUR" } });
             try
@@ -117,7 +117,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void wheelSpinsToARewardAndThenMustWait() // J22
+        public void wheelSpinsToARewardAndThenMustWait()
         {
             start();
             run("click WheelButton");
@@ -159,7 +159,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void rateUsAfterAThreeStarWinLateInTheSessionOpensTheStore() // J23
+        public void rateUsAfterAThreeStarWinLateInTheSessionOpensTheStore()
         {
             winOwnLevel();
             run("frames 6000", "click Next", "frames 60");
@@ -173,7 +173,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void lockedBoosterTellsHowManyStarsAreMissing() // J24
+        public void lockedBoosterTellsHowManyStarsAreMissing()
         {
             start(() => PlayerPreferencesWrapper.getInstance().setLevelStarCount(0, 3));
             run("click 1", "frames 30", "click SuperspinLocked");
@@ -184,7 +184,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void unlocksSwapTheLockedButtonsAndTheSpinCountFollowsTheAccount() // J25
+        public void unlocksSwapTheLockedButtonsAndTheSpinCountFollowsTheAccount()
         {
             start();
             run("click 1", "frames 30");

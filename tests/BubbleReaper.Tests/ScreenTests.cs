@@ -12,7 +12,7 @@ namespace BubbleReaper.Tests
 {
     /// <summary>
     /// The start, the map and home screens, the back key, quitting, audio, the editor's requests
-    /// and the ads (J1-J3, J26, J27, J29, J30, J33).
+    /// and the ads.
     /// </summary>
     public class ScreenTests : GameTest
     {
@@ -27,7 +27,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void startLoadsTheLevelsAndTheMapAndSetsUpDragAndAudio() // J1
+        public void startLoadsTheLevelsAndTheMapAndSetsUpDragAndAudio()
         {
             start();
             List<LevelMapItem> items = new CompactStorage(LevelEditorSettings.saveLevelMapFilePath).loadLevelMapItems();
@@ -40,7 +40,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void mapShowsStarsAndLocksAndClosesWhatThePlayScreenOpened() // J2
+        public void mapShowsStarsAndLocksAndClosesWhatThePlayScreenOpened()
         {
             start(() => PlayerPreferencesWrapper.getInstance().setLevelStarCount(0, 2));
 
@@ -66,7 +66,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void homeButtonShowsTheHomeScreenAndPlayReturnsToTheMap() // J3
+        public void homeButtonShowsTheHomeScreenAndPlayReturnsToTheMap()
         {
             start();
             run("click HomeButton", "frames 30");
@@ -79,7 +79,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void backKeyClosesAPopUpThenLeavesTheLevelThenTheMap() // J27
+        public void backKeyClosesAPopUpThenLeavesTheLevelThenTheMap()
         {
             start();
             run("click 1", "frames 30", "click LaserLocked", "key escape");
@@ -96,7 +96,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void backKeyTogglesTheQuitPanelWhoseButtonsCloseOrQuit() // J26
+        public void backKeyTogglesTheQuitPanelWhoseButtonsCloseOrQuit()
         {
             start();
             run("click HomeButton", "frames 30", "key escape");
@@ -112,7 +112,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void audioButtonsMuteAndUnmuteAndTheChoiceIsKept() // J29
+        public void audioButtonsMuteAndUnmuteAndTheChoiceIsKept()
         {
             start();
             run("click AudioOff");
@@ -133,7 +133,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void editorRequestsOpenALevelAndTheMap() // J30
+        public void editorRequestsOpenALevelAndTheMap()
         {
             start();
             EditorAdapter.requestPlayLevel(4);
@@ -148,7 +148,7 @@ namespace BubbleReaper.Tests
         }
 
         [Fact]
-        public void adsShowTheBannerAndAnInterstitialOnlyAfterTheGraceUntilRemoved() // J33
+        public void adsShowTheBannerAndAnInterstitialOnlyAfterTheGraceUntilRemoved()
         {
             start();
             Assert.True(logged("Ad: banner YOUR_ADMOB_BANNER_ID shown"));
