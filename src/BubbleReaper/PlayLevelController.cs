@@ -119,9 +119,9 @@ namespace BubbleReaper
         public void Start()
         {
             createBubbleFactory();
-            var bubbleRenderer = levelEditorSettings.bubblePrefab.GetComponent<CircleCollider2D>();
-            float originalBubbleDiameter = bubbleRenderer.radius;
-            Bubble.initStatic(levelEditorSettings, arenaBorders, originalBubbleDiameter);
+            var bubbleCollider = levelEditorSettings.bubblePrefab.GetComponent<CircleCollider2D>();
+            float originalBubbleRadius = bubbleCollider.radius;
+            Bubble.initStatic(levelEditorSettings, arenaBorders, originalBubbleRadius);
         }
 
         public void Update()

@@ -25,16 +25,10 @@ namespace BubbleReaper.BubbleBehaviours {
         /// Must run before any castAsCorrectingLanding call, which reads landingSpeed from the
         /// stored settings.
         /// </summary>
-        public static void initStatic(LevelEditorSettings settings, ArenaBorder tmpArenaBorders, float defaultBubbleCollider) {
+        public static void initStatic(LevelEditorSettings settings, ArenaBorder tmpArenaBorders, float defaultColliderRadius) {
             levelEditorSettings = settings;
             BubbleModuleAbstract.initStatic(settings);
-            BubbleAnchored.initStatic(tmpArenaBorders, defaultBubbleCollider);
-            BubbleModuleAbstract.initStatic(settings);
-            BubbleModuleAbstract.initStatic(settings);
-            BubbleModuleAbstract.initStatic(settings);
-            BubbleModuleAbstract.initStatic(settings);
-            BubbleModuleAbstract.initStatic(settings);
-            BubbleModuleAbstract.initStatic(settings);
+            BubbleAnchored.initStatic(tmpArenaBorders, defaultColliderRadius);
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace BubbleReaper.BubbleBehaviours
     public class BubbleAnchored : BubbleModuleAbstract
     {
         static ArenaBorder arenaBorders;
-        static float defaultBubbleCollider;
+        static float defaultColliderRadius;
         public DangerSignal dangerSignal;
         public Point point { get; private set; }
 
@@ -32,11 +32,11 @@ namespace BubbleReaper.BubbleBehaviours
 
 
         public static void
-        initStatic(ArenaBorder tmpArenaBorders, float tmpBubbleCollider)
+        initStatic(ArenaBorder tmpArenaBorders, float tmpColliderRadius)
         {
             arenaBorders = tmpArenaBorders;
 
-            defaultBubbleCollider = tmpBubbleCollider;
+            defaultColliderRadius = tmpColliderRadius;
         }
 
 
@@ -45,7 +45,7 @@ namespace BubbleReaper.BubbleBehaviours
         {
             // Restores the board collider size, since the bullet state widens it to the shooting
             // scale.
-            GetComponent<CircleCollider2D>().radius = defaultBubbleCollider;
+            GetComponent<CircleCollider2D>().radius = defaultColliderRadius;
             bubbleController.disableContinousDetection();
             bubbleController.markAsAnimating();
         }
@@ -121,15 +121,15 @@ namespace BubbleReaper.BubbleBehaviours
         {
             // Uses the unscaled collider radius against the raw border values, unlike
             // isInDangerZone.
-            float coliderRadius = getColliderRadius();
+            float colliderRadius = getColliderRadius();
 
-            if (arenaBorderValues[0] > transform.position.y - coliderRadius) return true;
+            if (arenaBorderValues[0] > transform.position.y - colliderRadius) return true;
 
-            if (arenaBorderValues[1] < transform.position.x + coliderRadius) return true;
+            if (arenaBorderValues[1] < transform.position.x + colliderRadius) return true;
 
-            if (arenaBorderValues[2] < transform.position.y + coliderRadius) return true;
+            if (arenaBorderValues[2] < transform.position.y + colliderRadius) return true;
 
-            if (arenaBorderValues[3] > transform.position.x - coliderRadius) return true;
+            if (arenaBorderValues[3] > transform.position.x - colliderRadius) return true;
 
             return false;
         }
@@ -144,9 +144,9 @@ namespace BubbleReaper.BubbleBehaviours
         }
 
         public void
-        setColliderRadius(float scale)
+        setColliderRadius(float radius)
         {
-            GetComponent<CircleCollider2D>().radius = scale;
+            GetComponent<CircleCollider2D>().radius = radius;
         }
 
         float

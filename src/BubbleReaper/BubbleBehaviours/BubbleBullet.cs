@@ -14,15 +14,15 @@ namespace BubbleReaper.BubbleBehaviours
 
             // The shooting collider size stays in place until the anchored state restores the
             // board size.
-            GetComponent<CircleCollider2D>().radius = BubbleModuleAbstract.levelEditorSettings.shootingColliderScale;
+            GetComponent<CircleCollider2D>().radius = levelEditorSettings.shootingColliderScale;
         }
 
 
         public void
         prepareShooting()
         {
-            transform.position = BubbleModuleAbstract.levelEditorSettings.shootingSpot;
-            transform.localScale = Vector2.one * BubbleModuleAbstract.levelEditorSettings.bubbleScale;
+            transform.position = levelEditorSettings.shootingSpot;
+            transform.localScale = Vector2.one * levelEditorSettings.bubbleScale;
             // Continuous detection keeps the fast bullet from tunnelling through walls or bubbles;
             // the anchored state turns it off again.
             bubbleController.rigidBody.collisionDetectionMode = CollisionDetectionMode2D.Continuous;
