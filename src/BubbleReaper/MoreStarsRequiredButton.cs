@@ -50,10 +50,10 @@ namespace BubbleReaper {
 		private int getStarDiff() {
 			int currentStarCount = PlayerPreferencesWrapper.getInstance().getStarTotalCount();
 			if (lockType == LockType.laser || lockType == LockType.shop) {
-				return 33 - currentStarCount;
+				return AccountValuables.AccountValuables.laserAndShopUnlockStars - currentStarCount;
 			}
 			if(lockType == LockType.superspin) {
-				return 50 - currentStarCount;
+				return AccountValuables.AccountValuables.superspinUnlockStars - currentStarCount;
 			}
 			return 0;
 		}

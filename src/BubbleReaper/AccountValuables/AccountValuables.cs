@@ -16,11 +16,10 @@ namespace BubbleReaper.AccountValuables
         public const int claimBoosterAfterLevel = 30;
 
         /// <summary>
-        /// Star totals that unlock the boosters; the shop opens together with the laser (the same
-        /// numbers as MoreStarsRequiredButton).
+        /// Star totals that unlock the boosters; the shop opens together with the laser.
         /// </summary>
-        private const int laserAndShopUnlockStars = 33;
-        private const int superspinUnlockStars = 50;
+        public const int laserAndShopUnlockStars = 33;
+        public const int superspinUnlockStars = 50;
         private const int wheelIntervalHours = 24;
 
         private const string lasersKey = "account_lasers";

@@ -14,7 +14,7 @@ namespace BubbleReaper.Mechanics
     {
         private BubbleFactory bubbleFactory;
         private Landing landing;
-        private const float fullRadius = 360;
+        private const float fullCircle = 360;
         private const float angleToRadians = 0.017453292f;
 
         private List<Bubble> penaltyBubbles = new List<Bubble>();
@@ -52,7 +52,7 @@ namespace BubbleReaper.Mechanics
             
             // Spreads the bubbles evenly around the circle. Example: count 4 gives 90° (about
             // 1.571 rad) steps. A count of zero creates no bubbles.
-            float angleStep = fullRadius / count * angleToRadians;
+            float angleStep = fullCircle / count * angleToRadians;
 
             for (int i = 0; i < count; i++)
             {

@@ -48,16 +48,16 @@ namespace BubbleReaper.Mechanics
         public int updateStarCount()
         {
             // Three stars is final, and the count never goes down.
-            if (currentStarCount == 3) return maxStars;
+            if (currentStarCount == maxStars) return maxStars;
             
             currentBubbleCount = calculateBubbleCount();
             // The cleared share is in tenths of a percent, so thresholds given in percent are
             // multiplied by 10. Example: 30 of 120 left gives 1000-250 = 750, which meets a 75%
             // threshold.
-            int percentageDone = 1000 - (int)((float)currentBubbleCount / (float)startingBubbleCount * 1000);
+            int percentageDone = 1000 - (int)((float)currentBubbleCount / startingBubbleCount * 1000);
             if (percentageDone >= treshold3Stars*10)
             {
-                currentStarCount = 3;
+                currentStarCount = maxStars;
             }
             else if (percentageDone >= treshold2Stars*10)
             {
@@ -69,7 +69,7 @@ namespace BubbleReaper.Mechanics
 
         public float getPercentageDone()
         {
-            return 1 - Mathf.Clamp01((float)currentBubbleCount / (float)startingBubbleCount);
+            return 1 - Mathf.Clamp01((float)currentBubbleCount / startingBubbleCount);
         }
     }
 }
