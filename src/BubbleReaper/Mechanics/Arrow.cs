@@ -24,18 +24,18 @@ namespace BubbleReaper.Mechanics
 		public void strechArrow(Vector2 start, Vector2 tip, bool mirrorZ)
 		{
 			//Set arrow (body) length from start to tip
-			Vector2 stepSize = (tip - start).normalized;
+			Vector2 direction = (tip - start).normalized;
 			// forwardAddition extends the ray past the finger, so a nearby border is still found.
 			float length = (tip - start).magnitude + forwardAddition;
 
 			// Only the border layer is tested here, so bubbles do not shorten the arrow.
-			RaycastHit2D trajectoryBorderHit = Physics2D.Raycast(start, stepSize, length, 1 << levelEditorSettings.borderCollisionLayerIndex);
+			RaycastHit2D trajectoryBorderHit = Physics2D.Raycast(start, direction, length, 1 << levelEditorSettings.borderCollisionLayerIndex);
 
 			//Ups... this dude's got no friends on his way
-			tip = trajectoryBorderHit.transform == null ? tip + (stepSize * forwardAddition) : trajectoryBorderHit.point;
+			tip = trajectoryBorderHit.transform == null ? tip + (direction * forwardAddition) : trajectoryBorderHit.point;
 
 			this.transform.position = start;
-			this.transform.right = stepSize;
+			this.transform.right = direction;
 
 			if (mirrorZ)
 			{
@@ -53,9 +53,9 @@ namespace BubbleReaper.Mechanics
 
 			// This is the full body width in world units. The ratio gives the fill fraction, e.g.
 			// 3 units of distance over a 6-unit body fills 0.5.
-			float pixelsPerUnit = arrowBody.transform.GetComponent<RectTransform>().rect.width * transform.lossyScale.x;
+			float bodyWidth = arrowBody.transform.GetComponent<RectTransform>().rect.width * transform.lossyScale.x;
 
-			showBodyPartially(actualDistance / pixelsPerUnit);
+			showBodyPartially(actualDistance / bodyWidth);
 		}
 
 		public void showBodyPartially(float part)

@@ -150,9 +150,9 @@ namespace BubbleReaper.Mechanics
             return bubblesInPoolSizes[position];
         }
 
-        private Bubble prepareOneBubble(Vector2 shootingSpot, Transform parentTransform, Field field)
+        private Bubble prepareOneBubble(Vector2 position, Transform parentTransform, Field field)
         {
-            Bubble toBePrepared = bubbleFactory.createBubbleAt(shootingSpot, field);
+            Bubble toBePrepared = bubbleFactory.createBubbleAt(position, field);
             toBePrepared.transform.SetParent(parentTransform);
             toBePrepared.castAsBullet();
             return toBePrepared;

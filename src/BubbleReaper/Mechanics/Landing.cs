@@ -102,10 +102,10 @@ namespace BubbleReaper.Mechanics
         }
         
         // void direction if no landing - skip bubble
-        private GridHelper.GridDirection getResultLandingPoint(Point ladnedToBubblePoint, float landingAngle)
+        private GridHelper.GridDirection getResultLandingPoint(Point landedToBubblePoint, float landingAngle)
         {
             GridHelper.GridDirection directionFromAngle = gameBoard.gridHelper.getDirectionFromAngle(landingAngle);
-            Point neigbourPoint = gameBoard.getNeigbourPoint(ladnedToBubblePoint, directionFromAngle);
+            Point neigbourPoint = gameBoard.getNeigbourPoint(landedToBubblePoint, directionFromAngle);
             
             // closest empty spot found - return direction
             if (bubbleObjectBoard.getField(neigbourPoint).isEmpty()) return directionFromAngle;
@@ -114,12 +114,12 @@ namespace BubbleReaper.Mechanics
             float anchorAngleOffset = landingAngle % gameBoard.gridHelper.getBaseAngle();
             bool isInClockwiseDirection = anchorAngleOffset > gameBoard.gridHelper.getBaseAngle() / 2;
             var directionClock = isInClockwiseDirection ? gameBoard.gridHelper.getDirectionClockwise(directionFromAngle) : gameBoard.gridHelper.getDirectionAntiClockwise(directionFromAngle);
-            neigbourPoint = gameBoard.getNeigbourPoint(ladnedToBubblePoint, directionClock);
+            neigbourPoint = gameBoard.getNeigbourPoint(landedToBubblePoint, directionClock);
             if (bubbleObjectBoard.getField(neigbourPoint).isEmpty()) return directionClock;
 
             // get third candidate
             var directionAnticlock = !isInClockwiseDirection ? gameBoard.gridHelper.getDirectionClockwise(directionFromAngle) : gameBoard.gridHelper.getDirectionAntiClockwise(directionFromAngle);
-            neigbourPoint = gameBoard.getNeigbourPoint(ladnedToBubblePoint, directionAnticlock);
+            neigbourPoint = gameBoard.getNeigbourPoint(landedToBubblePoint, directionAnticlock);
             if (bubbleObjectBoard.getField(neigbourPoint).isEmpty()) return directionAnticlock;
 
             return GridHelper.GridDirection.voidDirection;   // no landing; bubble will be skipped

@@ -73,14 +73,14 @@ namespace BubbleReaper.Mechanics
 		//Straightens a line (GameObject-Wise) in a two-dimensional x-y space on the z axis from <paramref name="Start"/> to <paramref name="Tip"/> (ignores z value of the vectors)
 		public void strechLinePart(GameObject laserPart, Vector2 start, Vector2 tip, bool mirrorZ)
 		{
-			Vector2 stepSize = tip - start;
+			Vector2 direction = tip - start;
 
 			//Set line origin to starting point
 			laserPart.transform.position = start;
 
 			//Turn to fitting angle for tip
-			stepSize.Normalize();
-			laserPart.transform.right = stepSize;
+			direction.Normalize();
+			laserPart.transform.right = direction;
 
 			if (mirrorZ)
 			{
