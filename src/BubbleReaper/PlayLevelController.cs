@@ -137,7 +137,7 @@ namespace BubbleReaper
             // star count.
             if(m_TimeToLateUpdate <= 0)
             {
-                m_TimeToLateUpdate = 9.999999e+6f;
+                m_TimeToLateUpdate = 9999999f;
                 LateUpdateStarInfo();
             }
             
@@ -422,7 +422,7 @@ namespace BubbleReaper
             instanceContainer.transform.localPosition = Vector2.zero;
             instanceContainer.transform.localScale = new Vector2(levelEditorSettings.scale, levelEditorSettings.scale);
 
-            boardContainer = (GameObject)Instantiate(boardContainerPrefab);
+            boardContainer = Instantiate(boardContainerPrefab);
             boardContainer.transform.SetParent(instanceContainer.transform);
             boardContainer.transform.localPosition = levelEditorSettings.centerCoords;
             // Start scale; phasePreStartAnimation may shrink it and startAnimation grows it back
@@ -431,7 +431,7 @@ namespace BubbleReaper
             boardContainer.GetComponent<Rigidbody2D>().angularDrag = levelEditorSettings.rotationBoardDrag;
             centralHexagon = boardContainer.GetComponentInChildren<CentralHexagon>();
 
-            bubbleBreadcrumbContainer = (GameObject)GameObject.Instantiate(bubbleBreadcrumbContainerPrefab);
+            bubbleBreadcrumbContainer = Instantiate(bubbleBreadcrumbContainerPrefab);
             bubbleBreadcrumbContainer.transform.SetParent(instanceContainer.transform);
             bubbleBreadcrumbContainer.transform.localScale = Vector2.one * levelEditorSettings.bubbleScale;
             //init containers
@@ -549,7 +549,7 @@ namespace BubbleReaper
 
             // Pushes the star-reveal timer far out so a reveal armed on the previous level does
             // not fire on this one.
-            m_TimeToLateUpdate = 9.999999e+6f;
+            m_TimeToLateUpdate = 9999999f;
         }
 
         private void phaseStartAnimation()
@@ -684,9 +684,9 @@ namespace BubbleReaper
             multiplier += levelEditorSettings.rotationTorqueMinimum;
 
             float angle = 180;
-            Vector2 laningPosition = bullet.getModule<BubbleLandingCorrection>().preCorrectionLandingPosition;
-            Vector2 pivotDirection = laningPosition - levelEditorSettings.centerCoords * levelEditorSettings.scale;
-            Vector2 impactDirection = laningPosition - bullet.getModule<BubbleFlying>().lastBouncePosition;
+            Vector2 landingPosition = bullet.getModule<BubbleLandingCorrection>().preCorrectionLandingPosition;
+            Vector2 pivotDirection = landingPosition - levelEditorSettings.centerCoords * levelEditorSettings.scale;
+            Vector2 impactDirection = landingPosition - bullet.getModule<BubbleFlying>().lastBouncePosition;
             float angleBetweenVectors = Vector3.Angle(pivotDirection, impactDirection);
 
             // this magic and overcomplicated calculation is to make sure torque at 180 degrees is 0 and goes smootly up torward multiplier at 0 and -180 degrees
