@@ -10,12 +10,12 @@ namespace Assets.Main.src.app.components.ads
 	/// </summary>
 	public class AdMobInterest
 	{
-		InterstitialAd m_AdmobIterestial;
+		InterstitialAd m_AdmobInterstitial;
 
 		public AdMobInterest (string adUnitId)
 		{
-			m_AdmobIterestial = new InterstitialAd(adUnitId);
-			m_AdmobIterestial.OnAdClosed += HandleInterstitialClosed;
+			m_AdmobInterstitial = new InterstitialAd(adUnitId);
+			m_AdmobInterstitial.OnAdClosed += HandleInterstitialClosed;
 		}
 
 		/**
@@ -23,7 +23,7 @@ namespace Assets.Main.src.app.components.ads
 		 */
 		public bool _IsReady()
 		{
-			return m_AdmobIterestial.IsLoaded ();
+			return m_AdmobInterstitial.IsLoaded ();
 		}
 
 		/**
@@ -31,7 +31,7 @@ namespace Assets.Main.src.app.components.ads
 		 */
 		public void _Load()
 		{
-			m_AdmobIterestial.LoadAd(new AdRequest.Builder().Build());
+			m_AdmobInterstitial.LoadAd(new AdRequest.Builder().Build());
 		}
 
 		/**
@@ -41,7 +41,7 @@ namespace Assets.Main.src.app.components.ads
 		{
 			if(_IsReady())
 			{
-				m_AdmobIterestial.Show ();
+				m_AdmobInterstitial.Show ();
 				return true;
 			}
 
