@@ -155,14 +155,11 @@ namespace BubbleReaper
             }
         }
 
-        /// <summary>
-        /// The first parameter receives the number of new stars, not a total.
-        /// </summary>
-        private void setupWinRewards(int totalStarsCount, boosters recievedBooster) 
+        private void setupWinRewards(int newStarsCount, boosters recievedBooster) 
         {            
-            starCounterText1.text = "+" + totalStarsCount;
+            starCounterText1.text = "+" + newStarsCount;
 
-            if (totalStarsCount == 0) 
+            if (newStarsCount == 0) 
             {
                 rewardsStarOnlyContainer.SetActive(false);
             }
