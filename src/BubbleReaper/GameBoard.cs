@@ -134,16 +134,16 @@ public class GameBoard<AbstractField> where AbstractField : FieldInterface<Abstr
     /* Used for level editing when painting */
     public Point[] getAllNeighbourPoints (bool isYOffset, Point point)
     {
-        Point[] nofrilPoints = this.gridHelper.getAllNeighbourPoints(this.isLineOffset(point), point);
+        Point[] allNeighbourPoints = this.gridHelper.getAllNeighbourPoints(this.isLineOffset(point), point);
         List<Point> pointList = new List<Point>();
 
         int levelRowWidth = this.levelRowWidth;
         int rowsCount = this.getRowCount();
-        for (int i = 0; i < nofrilPoints.Length; i++) {
-            if (nofrilPoints[i].x < 0 || nofrilPoints[i].x >= levelRowWidth || nofrilPoints[i].y < 0 || nofrilPoints[i].y >= rowsCount) {
+        for (int i = 0; i < allNeighbourPoints.Length; i++) {
+            if (allNeighbourPoints[i].x < 0 || allNeighbourPoints[i].x >= levelRowWidth || allNeighbourPoints[i].y < 0 || allNeighbourPoints[i].y >= rowsCount) {
                 continue;
             }
-            pointList.Add(nofrilPoints[i]);
+            pointList.Add(allNeighbourPoints[i]);
         }
         return pointList.ToArray();
     }

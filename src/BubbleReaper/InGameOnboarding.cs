@@ -48,11 +48,11 @@ namespace BubbleReaper {
 		/// Skips SetActive when the state already matches, so an object is never toggled without
 		/// need.
 		/// </summary>
-		private void ensureProperState(GameObject gameObject, bool shoulBeEnabled) {
-			if (gameObject.activeSelf == shoulBeEnabled) {
+		private void ensureProperState(GameObject gameObject, bool shouldBeEnabled) {
+			if (gameObject.activeSelf == shouldBeEnabled) {
 				return; // Nothing is to be done
 			}
-			gameObject.SetActive(shoulBeEnabled);
+			gameObject.SetActive(shouldBeEnabled);
 		}
 
 	}

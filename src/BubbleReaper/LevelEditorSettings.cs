@@ -145,19 +145,19 @@ namespace BubbleReaper
         /// </summary>
         public Sprite getGameplayBackground(int levelIndex)
         {
-            int gameplayBackgroundsSprites = levelIndex / gameplayBackgroundsLevelBatch;
+            int backgroundIndex = levelIndex / gameplayBackgroundsLevelBatch;
 
-            if (gameplayBackgroundsSprites >= gameplayBackgrounds.Length)
+            if (backgroundIndex >= gameplayBackgrounds.Length)
             {
                 if (gameplayBackgrounds.Length == 0)
                 {
                     Debug.LogError("Gameplay backgrounds missing");
                 }
 
-                gameplayBackgroundsSprites = gameplayBackgrounds.Length - 1;
+                backgroundIndex = gameplayBackgrounds.Length - 1;
             }
 
-            return gameplayBackgrounds[gameplayBackgroundsSprites];
+            return gameplayBackgrounds[backgroundIndex];
         }
 
         /// <summary>

@@ -31,9 +31,9 @@ namespace BubbleReaper.Effects
                 // Carries the leftover distance forward, so spacing stays even over many frames.
                 distancePassed -= distanceInterval;
 
-                var bc = Instantiate(breadcrumbPrefab, parentTransform);
-                bc.transform.position = transform.position;
-                lastBreadcrumb = bc;
+                var breadcrumb = Instantiate(breadcrumbPrefab, parentTransform);
+                breadcrumb.transform.position = transform.position;
+                lastBreadcrumb = breadcrumb;
             }
         }
 

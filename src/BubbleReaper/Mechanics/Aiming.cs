@@ -101,13 +101,13 @@ namespace BubbleReaper.Mechanics
 		/// </summary>
 		public aimingEvents iterate(Bubble bullet)
 		{
-			if(bullet.getModule<BubbleReaper.BubbleBehaviours.BubbleFlying>().isBounceTresholdReached())
+			if(bullet.getModule<BubbleFlying>().isBounceTresholdReached())
 			{
 				return aimingEvents.bounceTresholdReached;
 			}
 
-			bool isLanding = bullet.hasModuleActive<BubbleReaper.BubbleBehaviours.BubbleFlying>() && bullet.getModule<BubbleReaper.BubbleBehaviours.BubbleFlying>().isLanding();
-			bool behindTheShootingBorder = isLanding && !bullet.getModule<BubbleReaper.BubbleBehaviours.BubbleFlying>().hasLeftTheShootingBorder;
+			bool isLanding = bullet.hasModuleActive<BubbleFlying>() && bullet.getModule<BubbleFlying>().isLanding();
+			bool behindTheShootingBorder = isLanding && !bullet.getModule<BubbleFlying>().hasLeftTheShootingBorder;
 			if(behindTheShootingBorder)
 			{
 				return aimingEvents.shootingSpotBreached;
