@@ -7,12 +7,12 @@ namespace BubbleReaper.Editor
 	/*
 	 * Level generator based on template
 	 */
+	/// <summary>
+	/// Builds levels either from a named built-in template or from a custom board; only one of
+	/// the two is set at a time.
+	/// </summary>
 	public class LevelGenerator
 	{
-		/// <summary>
-		/// Builds levels either from a named built-in template or from a custom board; only one of
-		/// the two is set at a time.
-		/// </summary>
 		private const int defaultColorCount = 3;
 		public const string defaultTemplateName = "hexagon x2";
 			
