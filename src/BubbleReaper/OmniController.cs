@@ -38,12 +38,7 @@ namespace BubbleReaper
         private List<LevelPromise> levels;
         private bool escapeClickEnabled = true;
         private EditorAdapter editorAdapter = new EditorAdapter();
-        private List<LevelMapItem> levelMapItemsValue;
-        public List<LevelMapItem> levelMapItems
-        {
-            get { return levelMapItemsValue; }
-            private set { levelMapItemsValue = value; }
-        }
+        public List<LevelMapItem> levelMapItems { get; private set; }
 
         public void viewHomeScreen()
         {
